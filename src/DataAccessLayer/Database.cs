@@ -11,7 +11,7 @@ namespace CommonLib.DataAccessLayer
 {
     public class Database
     {
-        static string connString = "server=db.logbook.example;uid=logbook_user;pwd=<DB_PASSWORD>;database=logbook;charset=utf8;SslMode=none";
+        public static string connString = "server=db.logbook.example;uid=logbook_user;pwd=<DB_PASSWORD>;database=logbook;charset=utf8;SslMode=none";
         private MySqlConnection conn;
 
         public Database()
@@ -347,9 +347,9 @@ namespace CommonLib.DataAccessLayer
             return sBuilder.ToString();
         }
 
-        // placeholder key material: 32 bytes of key, 16 bytes of vector
-        private static byte[] Key = new byte[32];
-        private static byte[] Vector = new byte[16];
+        // key material supplied by the caller (all-zero placeholder until it does): 32 bytes of key, 16 bytes of vector
+        public static byte[] Key = new byte[32];
+        public static byte[] Vector = new byte[16];
 
         public static String EncryptToString(String TextValue)
         {

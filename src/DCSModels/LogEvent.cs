@@ -1,0 +1,8 @@
+namespace CommonLib.DCSModels
+{
+    public class LogEvent
+    {
+        public enum VictoryType { }
+        public enum EventType { }
+    }
+}
