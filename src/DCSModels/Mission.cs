@@ -28,7 +28,7 @@ namespace CommonLib.DCSModels
 
         public override string ToString()
         {
-            return missionDateTime.ToString("dd-MM-yyyy") + " - " + timestamp.ToString("hh:mm") + " - " + flightTime.ToString() + "' - " + aircraft.name;
+            return missionDateTime.ToString("dd-MM-yyyy") + " - " + timestamp.ToString("HH:mm") + " - " + flightTime.ToString() + "' - " + aircraft.name;
         }
     }
 }

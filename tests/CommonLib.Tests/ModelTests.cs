@@ -79,7 +79,7 @@ namespace CommonLib.Tests
             Mission mission = new Mission(1, 2, aircraftId, when, when, 75, "CASE I recovery");
 
             Assert.Equal(name, mission.aircraft.name);
-            Assert.Equal("14-03-2026 - 03:09 - 75' - " + name, mission.ToString());
+            Assert.Equal("14-03-2026 - 15:09 - 75' - " + name, mission.ToString());
         }
     }
 }
