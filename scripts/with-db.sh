@@ -4,7 +4,7 @@
 # command with LOGBOOK_CONNSTRING pointing at that server.
 set -euo pipefail
 cd "$(dirname "$0")/.."
-export PATH="$PATH:/usr/sbin:/usr/bin"
+export PATH="$PATH:/usr/sbin"
 DIR=/tmp/commonlib-mariadb
 PORT=3307
 

@@ -10,6 +10,11 @@ namespace CommonLib.Tests
     {
         public DatabaseTests()
         {
+            useLocalServer();
+        }
+
+        internal static void useLocalServer()
+        {
             Database.connString = Environment.GetEnvironmentVariable("LOGBOOK_CONNSTRING")
                 ?? throw new InvalidOperationException("LOGBOOK_CONNSTRING is not set: run the tests through scripts/with-db.sh");
         }
@@ -19,7 +24,7 @@ namespace CommonLib.Tests
             return "t-" + Guid.NewGuid().ToString("N");
         }
 
-        private static int insertAircraft(string name)
+        internal static int insertAircraft(string name)
         {
             return new Database().insertCommand("INSERT INTO aircraft(name) VALUES(@param0);", new string[] { name });
         }

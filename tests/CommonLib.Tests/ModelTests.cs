@@ -12,8 +12,7 @@ namespace CommonLib.Tests
 
         public ModelTests()
         {
-            Database.connString = Environment.GetEnvironmentVariable("LOGBOOK_CONNSTRING")
-                ?? throw new InvalidOperationException("LOGBOOK_CONNSTRING is not set: run the tests through scripts/with-db.sh");
+            DatabaseTests.useLocalServer();
         }
 
         [Fact]
@@ -74,7 +73,7 @@ namespace CommonLib.Tests
         public void missionLooksUpItsAircraft()
         {
             string name = "F-" + Guid.NewGuid().ToString("N");
-            int aircraftId = new Database().insertCommand("INSERT INTO aircraft(name) VALUES(@param0);", new string[] { name });
+            int aircraftId = DatabaseTests.insertAircraft(name);
 
             Mission mission = new Mission(1, 2, aircraftId, when, when, 75, "CASE I recovery");
 
