@@ -36,8 +36,8 @@ namespace CommonLib.DataAccessLayer
                 {
                     open();
                     cmd.Connection = conn;
-                    MySqlDataAdapter box = new MySqlDataAdapter(cmd);
-                    box.Fill(resultSet);
+                    MySqlDataAdapter myAdapter = new MySqlDataAdapter(cmd);
+                    myAdapter.Fill(resultSet);
                 }
                 return resultSet;
             }            
@@ -110,7 +110,7 @@ namespace CommonLib.DataAccessLayer
         // to be used for INSERT commands
         public int insertCommand(string sqlStr, string[] args)
         {
-            int affRows = -1;
+            int insertedId = -1;
             MySqlCommand cmd = new MySqlCommand(sqlStr + " SELECT @@Identity;");
             for (int i = 0; i < args.Length; i++)
             {
@@ -120,10 +120,10 @@ namespace CommonLib.DataAccessLayer
             {
                 open();
                 cmd.Connection = conn;
-                affRows = int.Parse(cmd.ExecuteScalar().ToString()); // returns the inserted id
+                insertedId = int.Parse(cmd.ExecuteScalar().ToString()); // returns the inserted id
 
             }
-            return affRows;
+            return insertedId;
         }
 
         public int insertCommandIn(string sqlStr, string[] args)
@@ -357,7 +357,7 @@ namespace CommonLib.DataAccessLayer
             Byte[] erc2Key = new Byte[8];
             Byte[] easeKey = new Byte[16];        
            
-            Byte[] aseIVKey = null;
+            Byte[] encrypted = null;
         
             System.Array.Copy(Key, 24, edesKey, 0, 8);
             System.Array.Copy(Key, 16, easeKey, 0, 16);
@@ -365,13 +365,13 @@ namespace CommonLib.DataAccessLayer
 
             try
             {                 
-                aseIVKey = EncryptAes(TextValue, easeKey, Vector);
-                aseIVKey = EncryptDes(Convert.ToBase64String(aseIVKey), edesKey, erc2Key);
-                aseIVKey = EncryptRc2(Convert.ToBase64String(aseIVKey), easeKey, erc2Key);
-                aseIVKey = EncryptAes(Convert.ToBase64String(aseIVKey), easeKey, Vector);
+                encrypted = EncryptAes(TextValue, easeKey, Vector);
+                encrypted = EncryptDes(Convert.ToBase64String(encrypted), edesKey, erc2Key);
+                encrypted = EncryptRc2(Convert.ToBase64String(encrypted), easeKey, erc2Key);
+                encrypted = EncryptAes(Convert.ToBase64String(encrypted), easeKey, Vector);
             }
             catch (Exception) { return null; }
-            return Convert.ToBase64String(aseIVKey);
+            return Convert.ToBase64String(encrypted);
         }
 
         public static String DecryptString(String EncryptedValue)
@@ -631,16 +631,16 @@ namespace CommonLib.DataAccessLayer
 
             byte[] encrypted;
 
-            using (RC2CryptoServiceProvider desAlg = new RC2CryptoServiceProvider())
+            using (RC2CryptoServiceProvider rc2Alg = new RC2CryptoServiceProvider())
             {
 
-                desAlg.Key = Key;
+                rc2Alg.Key = Key;
 
-                desAlg.IV = IV;
+                rc2Alg.IV = IV;
 
 
 
-                ICryptoTransform encryptor = desAlg.CreateEncryptor(desAlg.Key, desAlg.IV);
+                ICryptoTransform encryptor = rc2Alg.CreateEncryptor(rc2Alg.Key, rc2Alg.IV);
 
 
 
@@ -687,15 +687,15 @@ namespace CommonLib.DataAccessLayer
 
             string plaintext = null;
 
-            using (RC2CryptoServiceProvider desAlg = new RC2CryptoServiceProvider())
+            using (RC2CryptoServiceProvider rc2Alg = new RC2CryptoServiceProvider())
             {
-                desAlg.Key = Key;
+                rc2Alg.Key = Key;
 
-                desAlg.IV = IV;
+                rc2Alg.IV = IV;
 
 
 
-                ICryptoTransform decryptor = desAlg.CreateDecryptor(desAlg.Key, desAlg.IV);
+                ICryptoTransform decryptor = rc2Alg.CreateDecryptor(rc2Alg.Key, rc2Alg.IV);
 
 
 
