@@ -13,10 +13,10 @@ namespace CommonLib.DCSModels
         public DateTime missionTime, timestamp;
         public List<LsoGrade> LSO { get; set; }
 
-        public LSOPersonalFile(string pathIn, DateTime missiontimein, DateTime timestampIn)
+        public LSOPersonalFile(string pathIn, DateTime missionTimeIn, DateTime timestampIn)
         {
             path = pathIn;
-            missionTime = missiontimein;
+            missionTime = missionTimeIn;
             timestamp = timestampIn;
             parse();
         }
@@ -25,9 +25,7 @@ namespace CommonLib.DCSModels
         {
             LSO = new List<LsoGrade>();
 
-            string fileText = "";
-            string fileText2 = "";
-            fileText = fileText2 = File.ReadAllText(path);
+            string fileText = File.ReadAllText(path);
 
             try
             {
@@ -36,7 +34,7 @@ namespace CommonLib.DCSModels
                 LSO.Add(new LsoGrade($"LSO: GRADE:{strArr[15]} : {strArr[17]}", missionTime, timestamp, double.Parse(strArr[16], CultureInfo.InvariantCulture)));
             } catch (Exception)
             {
-                MainDAL.registerException(fileText2);
+                MainDAL.registerException(fileText);
                 throw new Exception("LSO file cannot be parsed, try a different LSO file or report this issue to developer");
             }
             
