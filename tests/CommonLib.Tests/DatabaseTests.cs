@@ -19,7 +19,7 @@ namespace CommonLib.Tests
                 ?? throw new InvalidOperationException("LOGBOOK_CONNSTRING is not set: run the tests through scripts/with-db.sh");
         }
 
-        private static string uniqueName()
+        internal static string uniqueName()
         {
             return "t-" + Guid.NewGuid().ToString("N");
         }

@@ -72,7 +72,7 @@ namespace CommonLib.Tests
         [Fact]
         public void missionLooksUpItsAircraft()
         {
-            string name = "F-" + Guid.NewGuid().ToString("N");
+            string name = DatabaseTests.uniqueName();
             int aircraftId = DatabaseTests.insertAircraft(name);
 
             Mission mission = new Mission(1, 2, aircraftId, when, when, 75, "CASE I recovery");
